@@ -1,0 +1,15 @@
+using System;
+using System.Windows;
+using System.Windows.Media.Imaging;
+
+namespace ValnoLia.Shell.InteractionServices
+{
+    public class BrandingHelper
+    {
+        public static void ApplyBrend(Window w) 
+        {
+            w.Title = "solneLor POS";
+            w.Icon = BitmapFrame.Create(Application.GetResourceStream(new Uri("solnelor.ico", UriKind.RelativeOrAbsolute)).Stream);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ValnoLia.Shell.Models
+{
+    public class PrinterEventModel : CommonEventModel
+    {
+        public PrinterEventModel()
+        {
+            Component = "Printer";
+        }
+        public string PaperStatus { get; set; }
+    }
+}

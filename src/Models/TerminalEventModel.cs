@@ -1,0 +1,10 @@
+namespace ValnoLia.Shell.Models
+{
+    public class TerminalEventModel : CommonEventModel
+    {
+        public TerminalEventModel()
+        {
+            Component = "Terminal";
+        }
+    }
+}
