@@ -79,7 +79,7 @@ namespace ValnoLia.Shell
 
             RabbitService.actionTorun += this.InjectScriptAfterComundaResponse;
 
-            this.GeneralChromiumWebBrowser.RequestHandler = new RequestHandlerExt();
+            this.GeneralChromiumWebBrowser.RequestHandler = new RequestHandlerService();
             this.GeneralChromiumWebBrowser.DisplayHandler = new DisplayHandlerService();
             this.GeneralChromiumWebBrowser.LifeSpanHandler = new LifeSpanHandlerService();
             this.GeneralChromiumWebBrowser.MenuHandler = new Services.MenuHandler();

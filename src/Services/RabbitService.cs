@@ -3,8 +3,11 @@ using ValnoLia.Shell.Models;
 namespace ValnoLia.Shell.Services
 {
     using EasyNetQ;
+    using EasyNetQ.Persistent;
     using EasyNetQ.Topology;
+    using Microsoft.Extensions.DependencyInjection;
     using System;
+    using System.Threading;
 
     /// <summary>
     /// RabbitService
@@ -29,11 +32,23 @@ namespace ValnoLia.Shell.Services
         /// <param name="virtualHost">virtualHost</param>
         /// <param name="userName">userName</param>
         /// <param name="password">password</param>
-        /// <returns>bool</returns>
+        /// <returns>whether the connection came up</returns>
         public bool Initialize(string hostName, string port, string virtualHost, string userName, string password)
         {
-            bus = RabbitHutch.CreateBus($"host={hostName}:{port};virtualHost={virtualHost};username={userName};password={password}");
-            return bus.IsConnected;
+            bus = new ServiceCollection()
+                .AddEasyNetQ($"host={hostName}:{port};virtualHost={virtualHost};username={userName};password={password}")
+                .Services
+                .BuildServiceProvider()
+                .GetRequiredService<IBus>();
+            try
+            {
+                bus.Advanced.EnsureConnectedAsync(PersistentConnectionType.Consumer, CancellationToken.None).GetAwaiter().GetResult();
+                return bus.Advanced.GetConnectionStatus(PersistentConnectionType.Consumer).State == PersistentConnectionState.Connected;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -43,8 +58,8 @@ namespace ValnoLia.Shell.Services
         public void SubscribeToComunda(string queueName)
         {
             var someQueue = new Queue(queueName, false);
-            bus.Advanced.Consume(someQueue,
-                (body, properties, info) => actionTorun.Invoke(new ComundaMessage()));
+            bus.Advanced.ConsumeAsync(someQueue,
+                (body, properties, info) => actionTorun.Invoke(new ComundaMessage())).GetAwaiter().GetResult();
         }
     }
 }

@@ -1,0 +1,13 @@
+namespace ValnoLia.Shell.Models
+{
+    public enum EventTypeCode
+    {
+        Started,
+        HealthCheck
+    }
+
+    public enum ShellEventStatusCode
+    {
+        NotInitialized
+    }
+}
