@@ -13,52 +13,27 @@ namespace System.Management
     using System.Text.RegularExpressions;
     using Newtonsoft.Json.Linq;
 
-    /// <summary>
-    /// ConnectionOptions
-    /// </summary>
     public class ConnectionOptions
     {
     }
 
-    /// <summary>
-    /// ManagementScope
-    /// </summary>
     public class ManagementScope
     {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ManagementScope"/> class.
-        /// </summary>
-        /// <param name="path">path</param>
         public ManagementScope(string path)
         {
         }
 
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ManagementScope"/> class.
-        /// </summary>
-        /// <param name="path">path</param>
-        /// <param name="options">options</param>
         public ManagementScope(string path, ConnectionOptions options)
         {
         }
 
-        /// <summary>
-        /// Connect
-        /// </summary>
         public void Connect()
         {
         }
     }
 
-    /// <summary>
-    /// ObjectQuery
-    /// </summary>
     public class ObjectQuery
     {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ObjectQuery"/> class.
-        /// </summary>
-        /// <param name="queryString">queryString</param>
         public ObjectQuery(string queryString)
         {
             this.QueryString = queryString;
@@ -67,16 +42,10 @@ namespace System.Management
         internal string QueryString { get; }
     }
 
-    /// <summary>
-    /// ManagementException
-    /// </summary>
     public class ManagementException : Exception
     {
     }
 
-    /// <summary>
-    /// ManagementObject
-    /// </summary>
     public class ManagementObject
     {
         private readonly JObject properties;
@@ -86,17 +55,9 @@ namespace System.Management
             this.properties = properties;
         }
 
-        /// <summary>
-        /// The value of a property, or null.
-        /// </summary>
-        /// <param name="propertyName">propertyName</param>
-        /// <returns>object</returns>
         public object this[string propertyName] => (this.properties[propertyName] as JValue)?.Value;
     }
 
-    /// <summary>
-    /// ManagementObjectCollection
-    /// </summary>
     public class ManagementObjectCollection : IEnumerable
     {
         private readonly List<ManagementObject> objects;
@@ -106,21 +67,11 @@ namespace System.Management
             this.objects = objects;
         }
 
-        /// <summary>
-        /// Count
-        /// </summary>
         public int Count => this.objects.Count;
 
-        /// <summary>
-        /// GetEnumerator
-        /// </summary>
-        /// <returns>enumerator</returns>
         public IEnumerator GetEnumerator() => this.objects.GetEnumerator();
     }
 
-    /// <summary>
-    /// ManagementObjectSearcher
-    /// </summary>
     public class ManagementObjectSearcher
     {
         private static readonly Regex Wql = new Regex(
@@ -129,20 +80,11 @@ namespace System.Management
 
         private readonly ObjectQuery query;
 
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ManagementObjectSearcher"/> class.
-        /// </summary>
-        /// <param name="scope">scope</param>
-        /// <param name="query">query</param>
         public ManagementObjectSearcher(ManagementScope scope, ObjectQuery query)
         {
             this.query = query;
         }
 
-        /// <summary>
-        /// The instances that the query selects.
-        /// </summary>
-        /// <returns>ManagementObjectCollection</returns>
         public ManagementObjectCollection Get()
         {
             var match = Wql.Match(this.query.QueryString);
