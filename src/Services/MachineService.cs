@@ -90,7 +90,7 @@ namespace ValnoLia.Shell.Services
             if (!string.IsNullOrWhiteSpace(searchResult))
             {
                 var regex = new Regex(
-                    @".*COM(?<PORT>\d)",
+                    @".*COM(?<PORT>\d+)",
                     RegexOptions.IgnoreCase |
                     RegexOptions.Compiled |
                     RegexOptions.Singleline |
