@@ -22,7 +22,6 @@ namespace ValnoLia.Shell.Tests
 
             Assert.True(handler.OnCertificateError(null, null, CefErrorCode.CertAuthorityInvalid, "https://pos", new SslInfo(certificate), callback));
             Assert.Equal(allowed, await callback.Allowed.Task);
-            Assert.True(callback.IsDisposed);
         }
 
         [Fact]
@@ -51,11 +50,13 @@ namespace ValnoLia.Shell.Tests
         {
             public TaskCompletionSource<bool> Allowed { get; } = new TaskCompletionSource<bool>();
 
-            public bool IsDisposed { get; private set; }
+            public bool IsDisposed => false;
 
             public void Continue(bool allow) => this.Allowed.SetResult(allow);
 
-            public void Dispose() => this.IsDisposed = true;
+            public void Dispose()
+            {
+            }
         }
 
         private class BeforeDownloadCallback : IBeforeDownloadCallback

@@ -11,7 +11,14 @@ namespace ValnoLia.Shell.Tests
     {
         public WmiTests()
         {
-            UseWmi(@"{
+            UseTestWmi();
+        }
+
+        /// <summary>Points the WMI stand-in at a file holding the tests' instances.</summary>
+        internal static void UseTestWmi()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "wmi-instances.json");
+            File.WriteAllText(file, @"{
                 'Win32_ComputerSystemProduct': [ { 'UUID': '4C4C4544-0042' } ],
                 'Win32_SerialPort': [
                     { 'Caption': 'Cash Acceptor\'s \\USB (COM12)', 'DeviceID': 'COM12' },
@@ -22,13 +29,6 @@ namespace ValnoLia.Shell.Tests
                     { 'Name': 'Away', 'Default': false, 'DetectedErrorState': 0, 'WorkOffline': true },
                     { 'Name': 'Main', 'Default': true, 'DetectedErrorState': 4, 'WorkOffline': false } ]
             }");
-        }
-
-        /// <summary>Points the WMI stand-in at a file holding these instances.</summary>
-        internal static void UseWmi(string json)
-        {
-            var file = Path.Combine(Path.GetTempPath(), "wmi-instances.json");
-            File.WriteAllText(file, json);
             Environment.SetEnvironmentVariable("WMI_INSTANCES", file);
         }
 
