@@ -16,27 +16,20 @@ namespace CefSharp
 
     public enum CefErrorCode
     {
-        None = 0,
         CertAuthorityInvalid = -202,
     }
 
     public enum WindowOpenDisposition
     {
-        Unknown,
-        CurrentTab,
-        NewForegroundTab,
-        NewPopup,
     }
 
     public enum CefMenuCommand
     {
-        NotFound = -1,
     }
 
     [Flags]
     public enum CefEventFlags
     {
-        None = 0,
     }
 
     public static class Cef
