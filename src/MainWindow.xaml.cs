@@ -48,7 +48,7 @@ namespace ValnoLia.Shell
             this.GeneralChromiumWebBrowser.BrowserSettings = new BrowserSettings
             {
                 LocalStorage = CefState.Enabled,
-                WebSecurity = CefState.Disabled,
+                WebSecurity = CefState.Enabled,
             };
             this.GeneralChromiumWebBrowser.FrameLoadEnd += this.DocumentLoadCompleted;
             this.ContextMenu.Visibility = Visibility.Hidden;

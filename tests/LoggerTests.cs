@@ -69,7 +69,7 @@ namespace ValnoLia.Shell.Tests
             DataInteractionService.SaveValue(DataInteractionConstants.PrinterName, "NoPaper");
             DataInteractionService.SaveValue(DataInteractionConstants.UrlToLoad, "http://127.0.0.1:8080/pos");
             var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:80/ping/");
+            listener.Prefixes.Add("http://127.0.0.1:8080/ping/");
             listener.Start();
             Task.Run(() =>
             {
@@ -89,6 +89,11 @@ namespace ValnoLia.Shell.Tests
                     checks.Select(e => (string)e["Component"]).Distinct().OrderBy(c => c));
                 Assert.Contains(checks, e => (string)e["Component"] == "Printer" && (string)e["PaperStatus"] == "OutOfPaper");
                 Assert.Contains(checks, e => (string)e["Component"] == "Application" && (string)e["Status"] == "Ok");
+
+                // a host that does not resolve fails the network and application checks and the tick goes on
+                DataInteractionService.SaveValue(DataInteractionConstants.UrlToLoad, "http://pos.invalid/pos");
+                WaitForEvents(e => (string)e["Component"] == "Network" && (string)e["Status"] == "Fail", 1);
+                WaitForEvents(e => (string)e["Component"] == "Application" && (string)e["Status"] == "Fail", 1);
             }
             finally
             {

@@ -24,9 +24,10 @@ namespace ValnoLia.Shell.Tests
             await RabbitService.bus.Advanced.QueueDeclareAsync(queueName, false, false, true);
             service.SubscribeToComunda(queueName);
             await RabbitService.bus.Advanced.PublishAsync(
-                Exchange.Default, queueName, false, new MessageProperties(), Encoding.UTF8.GetBytes("{}"));
+                Exchange.Default, queueName, false, new MessageProperties(), Encoding.UTF8.GetBytes("payment 12.50 accepted"));
 
             Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(TimeSpan.FromSeconds(30))));
+            Assert.Equal("payment 12.50 accepted", received.Task.Result.Message);
         }
 
         [Fact]

@@ -140,7 +140,7 @@ namespace ValnoLia.Shell.LoggerHandler
         public static bool IsApplicationAvailable(string url)
         {
             var uri = new Uri(url);
-            var pingUrl = $"{uri.Scheme}://{uri.Host}/ping";
+            var pingUrl = $"{uri.Scheme}://{uri.Authority}/ping";
 
             try
             {
@@ -157,10 +157,19 @@ namespace ValnoLia.Shell.LoggerHandler
 
         public static bool IsNetworkAvailable(string url)
         {
-            Ping ping = new Ping();
-            PingReply pingreply = ping.Send(new Uri(url).Host);
+            try
+            {
+                using (Ping ping = new Ping())
+                {
+                    PingReply pingreply = ping.Send(new Uri(url).Host);
 
-            return pingreply.Status == IPStatus.Success;
+                    return pingreply.Status == IPStatus.Success;
+                }
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         public static void LoggerEvent(CommonEventModel commonLogModel)

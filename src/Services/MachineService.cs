@@ -24,12 +24,14 @@ namespace ValnoLia.Shell.Services
 
             var query = new ObjectQuery("SELECT UUID FROM Win32_ComputerSystemProduct");
 
-            var searcher = new ManagementObjectSearcher(managementScope, query);
-
-            foreach (var o in searcher.Get())
+            using (var searcher = new ManagementObjectSearcher(managementScope, query))
+            using (var results = searcher.Get())
             {
-                var mObject = (ManagementObject)o;
-                deviceID = (string)mObject["UUID"];
+                foreach (var o in results)
+                {
+                    var mObject = (ManagementObject)o;
+                    deviceID = (string)mObject["UUID"];
+                }
             }
 
             return deviceID;
@@ -48,22 +50,25 @@ namespace ValnoLia.Shell.Services
             var managementScope = new ManagementScope($"\\\\{scope}\\root\\CIMV2");
 
             var query = new ObjectQuery(wql);
-            var searcher = new ManagementObjectSearcher(managementScope, query);
-
-            try
+            using (var searcher = new ManagementObjectSearcher(managementScope, query))
             {
-                ManagementObjectCollection results = searcher.Get();
-                if (results.Count == 0)
+                try
                 {
-                    return default(T);
-                }
+                    using (ManagementObjectCollection results = searcher.Get())
+                    {
+                        if (results.Count == 0)
+                        {
+                            return default(T);
+                        }
 
-                var r = results.Cast<ManagementObject>().FirstOrDefault();
-                return (T)r[key];
-            }
-            catch (ManagementException wmiException)
-            {
-                throw new Exception("Error processing WQL", wmiException);
+                        var r = results.Cast<ManagementObject>().FirstOrDefault();
+                        return (T)r[key];
+                    }
+                }
+                catch (ManagementException wmiException)
+                {
+                    throw new Exception("Error processing WQL", wmiException);
+                }
             }
         }
 

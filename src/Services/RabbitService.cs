@@ -7,6 +7,7 @@ namespace ValnoLia.Shell.Services
     using EasyNetQ.Topology;
     using Microsoft.Extensions.DependencyInjection;
     using System;
+    using System.Text;
     using System.Threading;
 
     /// <summary>
@@ -59,7 +60,7 @@ namespace ValnoLia.Shell.Services
         {
             var someQueue = new Queue(queueName, false);
             bus.Advanced.ConsumeAsync(someQueue,
-                (body, properties, info) => actionTorun.Invoke(new ComundaMessage())).GetAwaiter().GetResult();
+                (body, properties, info) => actionTorun.Invoke(new ComundaMessage { Message = Encoding.UTF8.GetString(body.ToArray()) })).GetAwaiter().GetResult();
         }
     }
 }

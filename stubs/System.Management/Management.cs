@@ -58,7 +58,7 @@ namespace System.Management
         public object this[string propertyName] => (this.properties[propertyName] as JValue)?.Value;
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> objects;
 
@@ -70,9 +70,14 @@ namespace System.Management
         public int Count => this.objects.Count;
 
         public IEnumerator GetEnumerator() => this.objects.GetEnumerator();
+
+        // the instances are read from a file, so there is nothing to release
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private static readonly Regex Wql = new Regex(
             @"\bfrom\s+(?<class>\w+)(\s+where\s+(?<property>\w+)\s*(?<op>=|like)\s*('(?<text>(\\.|[^'\\])*)'|(?<word>\w+)))?",
@@ -116,6 +121,10 @@ namespace System.Management
             }
 
             return new ManagementObjectCollection(instances.Select(i => new ManagementObject(i)).ToList());
+        }
+
+        public void Dispose()
+        {
         }
     }
 }
