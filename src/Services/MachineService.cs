@@ -50,25 +50,24 @@ namespace ValnoLia.Shell.Services
             var managementScope = new ManagementScope($"\\\\{scope}\\root\\CIMV2");
 
             var query = new ObjectQuery(wql);
-            using (var searcher = new ManagementObjectSearcher(managementScope, query))
-            {
-                try
-                {
-                    using (ManagementObjectCollection results = searcher.Get())
-                    {
-                        if (results.Count == 0)
-                        {
-                            return default(T);
-                        }
 
-                        var r = results.Cast<ManagementObject>().FirstOrDefault();
-                        return (T)r[key];
-                    }
-                }
-                catch (ManagementException wmiException)
+            try
+            {
+                using (var searcher = new ManagementObjectSearcher(managementScope, query))
+                using (ManagementObjectCollection results = searcher.Get())
                 {
-                    throw new Exception("Error processing WQL", wmiException);
+                    if (results.Count == 0)
+                    {
+                        return default(T);
+                    }
+
+                    var r = results.Cast<ManagementObject>().FirstOrDefault();
+                    return (T)r[key];
                 }
+            }
+            catch (ManagementException wmiException)
+            {
+                throw new Exception("Error processing WQL", wmiException);
             }
         }
 
