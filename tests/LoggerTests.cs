@@ -90,8 +90,12 @@ namespace ValnoLia.Shell.Tests
                 Assert.Contains(checks, e => (string)e["Component"] == "Printer" && (string)e["PaperStatus"] == "OutOfPaper");
                 Assert.Contains(checks, e => (string)e["Component"] == "Application" && (string)e["Status"] == "Ok");
 
-                // a host that does not resolve fails the network and application checks and the tick goes on
+                // a host that does not resolve fails the network and application checks and the tick goes on;
+                // one tick, as a slow name lookup would pile up ticks every 100 ms
+                Logger.eventTimerCheck.Stop();
                 DataInteractionService.SaveValue(DataInteractionConstants.UrlToLoad, "http://pos.invalid/pos");
+                Logger.eventTimerCheck.AutoReset = false;
+                Logger.eventTimerCheck.Start();
                 WaitForEvents(e => (string)e["Component"] == "Network" && (string)e["Status"] == "Fail", 1);
                 WaitForEvents(e => (string)e["Component"] == "Application" && (string)e["Status"] == "Fail", 1);
             }
