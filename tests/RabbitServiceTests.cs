@@ -27,7 +27,7 @@ namespace ValnoLia.Shell.Tests
                 Exchange.Default, queueName, false, new MessageProperties(), Encoding.UTF8.GetBytes("payment 12.50 accepted"));
 
             Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(TimeSpan.FromSeconds(30))));
-            Assert.Equal("payment 12.50 accepted", received.Task.Result.Message);
+            Assert.Equal("payment 12.50 accepted", (await received.Task).Message);
         }
 
         [Fact]
