@@ -89,7 +89,7 @@ namespace ValnoLia.Shell
         public void SetDownloadPath(string path)
         {
             var handler = (DownloadHandler)this.GeneralChromiumWebBrowser.DownloadHandler;
-            handler.DPath = path;
+            handler.DownloadPath = path;
         }
 
         /// <summary>

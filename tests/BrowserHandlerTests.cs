@@ -25,10 +25,10 @@ namespace ValnoLia.Shell.Tests
         }
 
         [Fact]
-        public void DownloadGoesToDPathWithoutDialog()
+        public void DownloadGoesToDownloadPathWithoutDialog()
         {
             var callback = new BeforeDownloadCallback();
-            var handler = new DownloadHandler { DPath = Path.GetTempPath() };
+            var handler = new DownloadHandler { DownloadPath = Path.GetTempPath() };
 
             handler.OnBeforeDownload(null, null, new DownloadItem { SuggestedFileName = "receipt.pdf" }, callback);
 

@@ -10,7 +10,7 @@ namespace ValnoLia.Shell.InteractionServices
 
         public event EventHandler<DownloadItem> OnDownloadUpdatedFired;
 
-        public string DPath { get; set; }
+        public string DownloadPath { get; set; }
 
         public void OnBeforeDownload(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IBeforeDownloadCallback callback)
         {
@@ -20,7 +20,7 @@ namespace ValnoLia.Shell.InteractionServices
             {
                 using (callback)
                 {
-                    callback.Continue(Path.Combine(DPath, downloadItem.SuggestedFileName), showDialog: false);
+                    callback.Continue(Path.Combine(DownloadPath, downloadItem.SuggestedFileName), showDialog: false);
                 }
             }
         }
