@@ -21,11 +21,11 @@ namespace ValnoLia.Shell
 
         /// <summary>
         /// Initializes a new instance of the <see cref="MainWindow" /> class.
-        /// MaiWindow
+        /// MainWindow
         /// </summary>
         public MainWindow()
         {
-            InteractionServices.BrandingHelper.ApplyBrend(this);
+            InteractionServices.BrandingHelper.ApplyBrand(this);
             const string brandName = "Solnelor";
             CefSharp.Wpf.CefSettings settings = new CefSharp.Wpf.CefSettings();
             settings.CachePath = this._cacheFolderPath;

@@ -6,7 +6,7 @@ namespace ValnoLia.Shell.InteractionServices
 {
     public class BrandingHelper
     {
-        public static void ApplyBrend(Window w) 
+        public static void ApplyBrand(Window w) 
         {
             w.Title = "solneLor POS";
             w.Icon = BitmapFrame.Create(Application.GetResourceStream(new Uri("solnelor.ico", UriKind.RelativeOrAbsolute)).Stream);
