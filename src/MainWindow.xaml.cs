@@ -77,7 +77,7 @@ namespace ValnoLia.Shell
 
             this.RunAutoUpdateCheck();
 
-            RabbitService.actionTorun += this.InjectScriptAfterComundaResponse;
+            RabbitService.actionToRun += this.InjectScriptAfterComundaResponse;
 
             this.GeneralChromiumWebBrowser.RequestHandler = new RequestHandlerService();
             this.GeneralChromiumWebBrowser.DisplayHandler = new DisplayHandlerService();

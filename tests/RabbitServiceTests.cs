@@ -17,7 +17,7 @@ namespace ValnoLia.Shell.Tests
         {
             var queueName = "comunda-" + Guid.NewGuid().ToString("N");
             var received = new TaskCompletionSource<ComundaMessage>();
-            RabbitService.actionTorun = message => received.TrySetResult(message);
+            RabbitService.actionToRun = message => received.TrySetResult(message);
             IRabbitService service = new RabbitService();
 
             Assert.True(service.Initialize("localhost", "5672", "/", "guest", "guest"));

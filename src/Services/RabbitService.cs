@@ -21,9 +21,9 @@ namespace ValnoLia.Shell.Services
         public static IBus bus;
 
         /// <summary>
-        /// actionTorun
+        /// actionToRun
         /// </summary>
-        public static Action<ComundaMessage> actionTorun;
+        public static Action<ComundaMessage> actionToRun;
 
         /// <summary>
         /// To create a "bus", we create a connection to the RabbitMQ.
@@ -58,9 +58,9 @@ namespace ValnoLia.Shell.Services
         /// <param name="queueName">queueName</param>
         public void SubscribeToComunda(string queueName)
         {
-            var someQueue = new Queue(queueName, false);
-            bus.Advanced.ConsumeAsync(someQueue,
-                (body, properties, info) => actionTorun.Invoke(new ComundaMessage { Message = Encoding.UTF8.GetString(body.ToArray()) })).GetAwaiter().GetResult();
+            var queue = new Queue(queueName, false);
+            bus.Advanced.ConsumeAsync(queue,
+                (body, properties, info) => actionToRun.Invoke(new ComundaMessage { Message = Encoding.UTF8.GetString(body.ToArray()) })).GetAwaiter().GetResult();
         }
     }
 }
