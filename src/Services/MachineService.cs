@@ -104,13 +104,13 @@ namespace ValnoLia.Shell.Services
 
                 if (match.Success)
                 {
-                    var z = Convert.ToInt32(match.Groups["PORT"].Value);
-                    if (z == 0)
+                    var port = Convert.ToInt32(match.Groups["PORT"].Value);
+                    if (port == 0)
                     {
-                        z = -1;
+                        port = -1;
                     }
 
-                    return z;
+                    return port;
                 }
 
                 return -1;
