@@ -101,7 +101,7 @@ namespace ValnoLia.Shell.LoggerHandler
 
             string printerName = null;
 
-            string printerNameValue = DataInteractionService.GetValue(Constants.DataInteractionConstants.PrinterName);
+            string printerNameValue = DataInteractionService.GetValue(DataInteractionConstants.PrinterName);
 
             if (!string.IsNullOrWhiteSpace(printerNameValue))
             {
@@ -212,7 +212,7 @@ namespace ValnoLia.Shell.LoggerHandler
                                       commonLogModel.ErrorCode,
                                       commonLogModel.ErrorMessage,
                                       DataInteractionService.GetAllValues(),
-                                      (commonLogModel as B2BShellEventModel).Version
+                                      commonLogModel.Version
                                      );
             }
 
