@@ -20,7 +20,7 @@ namespace ValnoLia.Shell.LoggerHandler
     {
         private static string _eventTemplate = "{Component} {Event} {AccessCode} {LocationID} {RegisterID} {Status} {ErrorCode} {ErrorMessage}";
 
-        private const int _convertMilisecondsUnit = 60000;
+        private const int _millisecondsPerMinute = 60000;
 
         public static ILogger LogEvent { get; private set; } = null;
 
@@ -68,7 +68,7 @@ namespace ValnoLia.Shell.LoggerHandler
 
             if(int.TryParse(DataInteractionService.GetValue(DataInteractionConstants.CheckEventInterval), out int customInterval)) 
             {
-                checkInterval =  customInterval * _convertMilisecondsUnit;
+                checkInterval =  customInterval * _millisecondsPerMinute;
             }
 
             if (eventTimerCheck != null && !resetHealthCheck)
