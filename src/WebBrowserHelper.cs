@@ -32,10 +32,10 @@ namespace ValnoLia.Shell
         /// SetMenuHandler
         /// </summary>
         /// <param name="dependencyObject">dependencyObject</param>
-        /// <param name="body">body</param>
-        public static void SetMenuHandler(DependencyObject dependencyObject, MenuHandler body)
+        /// <param name="menuHandler">menuHandler</param>
+        public static void SetMenuHandler(DependencyObject dependencyObject, MenuHandler menuHandler)
         {
-            dependencyObject.SetValue(MenuHandlerProperty, body);
+            dependencyObject.SetValue(MenuHandlerProperty, menuHandler);
         }
 
         /// <summary>
