@@ -78,7 +78,7 @@ namespace ValnoLia.Shell.Services
         /// <summary>
         /// GetAllValues
         /// </summary>
-        /// <returns>arrai of strings</returns>
+        /// <returns>array of strings</returns>
         public static string[] GetAllValues()
         {
             try
